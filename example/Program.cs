@@ -156,7 +156,7 @@ public static class Program
 			game.nameStdDropList.onValueChanged = game.OnSelectNameStandard;
 
 			game.tutorialObject = Make("KeyNames", false);
-			game.tutorialTexts2 = US.Select(n => Add<Text>("KeyName " + n)).ToArray();
+			game.tutorialTexts2 = Enumerable.Range(1, 12).Select(i => Add<Text>("KeyName" + i)).ToArray();
 			game.errors_img = new[] { new Sprite("error free"), new Sprite("error marked") };
 			game.errors = Enumerable.Range(1, 3).Select(i => Add<Image>("Error" + i)).ToArray();
 			foreach (var error in game.errors) error.sprite = game.errors_img[0];
