@@ -131,14 +131,4 @@ public class GameTests : Play
 		Assert.Contains("scene Menu", Out);
 		Assert.Equal(5, PlayerPrefs.GetInt("level_selected", 0));
 	}
-
-	[Fact]
-	public void EscapeInTheGameReturnsToTheLevelScreen()
-	{
-		StartGame(1, 1, 1);
-		Clear();
-		Do("key Escape");
-		Assert.Contains("scene Menu", Out);
-		Assert.True(Shown("LevelButtons"));
-	}
 }

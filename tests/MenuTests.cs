@@ -29,10 +29,12 @@ public class MenuTests : Play
 	}
 
 	[Fact]
-	public void EscapeStepsBackOneScreenAndQuitsOnTheMainMenu()
+	public void EscapeLeavesTheGameThenStepsBackOneScreenAndQuitsOnTheMainMenu()
 	{
 		StartGame(2, 3, 1);
+		Clear();
 		Do("key Escape");
+		Assert.Contains("scene Menu", Out);
 		Assert.True(Shown("LevelButtons") && Shown("FantasyLevelButtons"));
 		Do("key Escape");
 		Assert.True(Shown("ChampionshipButtons"));
