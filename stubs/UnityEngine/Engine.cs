@@ -74,7 +74,7 @@ namespace UnityEngine
 			frame++;
 			try
 			{
-				foreach (var behaviour in Behaviours().Where(b => b.gameObject.activeSelf).ToList()) Call(behaviour, "Update");
+				foreach (var behaviour in Behaviours()) Call(behaviour, "Update");
 				var due = timers.FindAll(t => t.due <= time + 1e-4);
 				timers.RemoveAll(due.Contains);
 				foreach (var timer in due)
@@ -129,14 +129,15 @@ namespace UnityEngine
 			try { scenes[name](); }
 			finally { building = false; }
 			Log("scene " + name);
-			var started = Behaviours().Where(b => b.gameObject.activeSelf).ToList();
+			var started = Behaviours();
 			foreach (var behaviour in started) Call(behaviour, "Awake");
 			foreach (var behaviour in started) Call(behaviour, "Start");
 		}
 
-		private static IEnumerable<MonoBehaviour> Behaviours()
+		/// <summary>The scripts on shown objects, taken before any of them runs.</summary>
+		private static List<MonoBehaviour> Behaviours()
 		{
-			return objects.SelectMany(o => o.Components()).OfType<MonoBehaviour>();
+			return objects.Where(o => o.activeSelf).SelectMany(o => o.Components()).OfType<MonoBehaviour>().ToList();
 		}
 
 		private static void Call(MonoBehaviour behaviour, string methodName)
