@@ -205,10 +205,10 @@ public class Game : MonoBehaviour {
 	private int score = 0;
 	private int hitCntr = -1;
 	private int errCntr = 0;
-	private Animator animator1;
-	private Animator animator2;
-	private Animator animator3;
-	private Animator animator4;
+	private Animator noteCounterAnimator;
+	private Animator scoreCounterAnimator;
+	private Animator bonusClefAnimator;
+	private Animator dancingClefAnimator;
 
 	public SpriteRenderer[] steps;
 	public Sprite[] steps_sprites;
@@ -293,12 +293,12 @@ public class Game : MonoBehaviour {
 			return;
 		}
 
-		animator1 = noteCounter.GetComponent <Animator>();
-		animator2 = scoreCounter.GetComponent <Animator>();
-		animator3 = bonusClef.GetComponent <Animator>();
+		noteCounterAnimator = noteCounter.GetComponent <Animator>();
+		scoreCounterAnimator = scoreCounter.GetComponent <Animator>();
+		bonusClefAnimator = bonusClef.GetComponent <Animator>();
 
 		if (dancingClef != null) {
-			animator4 = dancingClef.GetComponent <Animator>();
+			dancingClefAnimator = dancingClef.GetComponent <Animator>();
 		}
 
 
@@ -608,7 +608,7 @@ public class Game : MonoBehaviour {
 		counter++;
 
 		isNoteHandled = true;
-		animator1.SetTrigger ("NoteFound");
+		noteCounterAnimator.SetTrigger ("NoteFound");
 		// hitCntr is -1 after a mistake or at start. The first hit sets it to 1, so a run begins
 		// again after every mistake.
 		if (hitCntr == -1 || hitCntr > 0) {
@@ -624,8 +624,8 @@ public class Game : MonoBehaviour {
 
 			if (hitCntr % 4 == 0) {
 
-				animator2.SetTrigger ("NoteFound");
-				animator3.SetTrigger ("GiveBonus");
+				scoreCounterAnimator.SetTrigger ("NoteFound");
+				bonusClefAnimator.SetTrigger ("GiveBonus");
 				// Every fourth hit in a row gives a growing bonus: 50 at hit 4, 100 at hit 8, 150
 				// at hit 12.
 				score += 50 * (int)Mathf.Floor(hitCntr / 4);
@@ -952,7 +952,7 @@ public class Game : MonoBehaviour {
 	public void TickleClef()
 	{
 		audioSource.PlayOneShot(giggle_voice);
-		animator4.SetTrigger ("ToDance");
+		dancingClefAnimator.SetTrigger ("ToDance");
 	}
 
 	public class Tune
