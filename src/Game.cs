@@ -628,7 +628,7 @@ public class Game : MonoBehaviour {
 				bonusClefAnimator.SetTrigger ("GiveBonus");
 				// Every fourth hit in a row gives a growing bonus: 50 at hit 4, 100 at hit 8, 150
 				// at hit 12.
-				score += 50 * (int)Mathf.Floor(hitCntr / 4);
+				score += 50 * (hitCntr / 4);
 				StartCoroutine(RandVoice(0, 0.3f));
 
 
@@ -650,7 +650,7 @@ public class Game : MonoBehaviour {
 		if (isChampionship) {
 			//handle score regress
 			if (errCntr % MAX_ERR_DEFAULT == 0) { //penalty 10 points for each 3 mistakes
-				score -= 10 * (int)Mathf.Floor(errCntr / MAX_ERR_DEFAULT);
+				score -= 10 * (errCntr / MAX_ERR_DEFAULT);
 
 			} else {
 				score -= 10;
@@ -763,7 +763,7 @@ public class Game : MonoBehaviour {
 		if (isRecording) {
 			recordingButton.sprite = recordingButtonSprites [0];
 			// Starts the clock so the first recorded note can be timed from this toggle.
-			lastRecordingNoteTime = (long) DateTime.Now.Ticks/10000;
+			lastRecordingNoteTime = DateTime.Now.Ticks/10000;
 			noteList.Clear();
 			weightList.Clear();
 			Analytics.CustomEvent ("recording", new Dictionary<string, object> {{"recording","true"}});
@@ -863,10 +863,10 @@ public class Game : MonoBehaviour {
 
 		//update song list
 		recordedSong = new int[tuneLength,2];
-		for (uint i = 0; i < tuneLength; i++) {
-			recordedSong [i, 0] = noteList [(int)i];
+		for (int i = 0; i < tuneLength; i++) {
+			recordedSong [i, 0] = noteList [i];
 			if (i != tuneLength - 1) {
-				recordedSong [i, 1] = weightList [(int)i];
+				recordedSong [i, 1] = weightList [i];
 			} else {
 				recordedSong [i, 1] = QUARTER;
 			}

@@ -144,11 +144,6 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Mathf
-	{
-		public static float Floor(float f) { return (float)Math.Floor(f); }
-	}
-
 	public static class Debug
 	{
 		public static void LogWarning(object message) { Engine.Log("warning " + message); }
