@@ -522,7 +522,6 @@ public class Game : MonoBehaviour {
 	private IEnumerator RandVoice(int voiceType, float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		int voiceArraySize = 0;
 		int voiceId = 0;
 		AudioClip[] audioVoice = null;
 		 switch (voiceType) {
@@ -538,8 +537,7 @@ public class Game : MonoBehaviour {
 		 }
 
 		// Each call moves to the next clip in turn, wrapping around the array: 0,1,2,0,...
-		voiceArraySize = audioVoice.Length;
-		voiceId = voiceId % voiceArraySize;
+		voiceId = voiceId % audioVoice.Length;
 		PlaySound(audioVoice, voiceId + 1);
 	}
 
@@ -843,7 +841,7 @@ public class Game : MonoBehaviour {
 		// An empty note list means nothing was recorded this session, so the saved tune is loaded
 		// instead; otherwise the current recording replaces the saved one.
 		int tuneLength = noteList.Count;
-		string myTune = string.Empty;
+		string myTune;
 
 
 		//read favorite tune
@@ -919,10 +917,9 @@ public class Game : MonoBehaviour {
 		// The interval is the time since the previous press, or since recording started for the
 		// first note. That first interval is not stored, so weightList stays one shorter than
 		// noteList.
-		long storeInterval = 400;
 		// DateTime ticks are 100 ns, so dividing by 10000 gives milliseconds.
 		long now = DateTime.Now.Ticks / 10000;
-		storeInterval = now - lastRecordingNoteTime;
+		long storeInterval = now - lastRecordingNoteTime;
 		lastRecordingNoteTime = now;
 		noteList.Add(currId);
 		if (noteList.Count != 1) {
@@ -1010,8 +1007,7 @@ public class Game : MonoBehaviour {
 		interval1, interval2, ....}. */
 		public override string ToString()
 		{
-			string tuneAsString = string.Empty;
-			tuneAsString = buildStringFromArray (noteArray);
+			string tuneAsString = buildStringFromArray (noteArray);
 			tuneAsString += "#";
 			tuneAsString += buildStringFromArray (weightArray);
 			return tuneAsString;
