@@ -727,7 +727,7 @@ public class Game : MonoBehaviour {
 		// steps must hold 15 entries, indexes 0..14.
 		if (stepId == 0) {
 			steps[0].sprite = steps_sprites [1];
-			for (int i = 1; i < 14; i ++) {
+			for (int i = 1; i < NUM_OF_NOTES_PER_LEVEL; i ++) {
 				steps[i].sprite = steps_sprites [0];
 			}
 		} else if (stepId <= NUM_OF_NOTES_PER_LEVEL) {

@@ -111,7 +111,7 @@ public class MenuScreen : MonoBehaviour {
 		
 
 		// Mode 5 has no level screen and goes straight to the game, keeping the previous level.
-		if (gameSelected == 5) {
+		if (gameSelected == Game.FREESTYLE_MODE_GAME) {
 			OnSelectedLevel (-1);
 		} else {
 			levelButtons.SetActive (true);
@@ -158,7 +158,7 @@ public class MenuScreen : MonoBehaviour {
 			gameButtons.SetActive (true);
 			break;
 		case 5:
-			if (gameSelected == 4 || gameSelected == 3) {
+			if (gameSelected == Game.CHAMPIONSHIP_MODE_EAR || gameSelected == Game.CHAMPIONSHIP_MODE_NOTE) {
 				OnChampionship();
 				// OnChampionship sets 4, so this is set back to 5 and the decrement leaves 4.
 				windowNum=5;
