@@ -54,7 +54,7 @@ namespace UnityEngine.UI
 				Debug.LogWarning("LetterSpacing: Missing Text component");
 				return;
 			}
-			var charArray = text.text.Split(new char[] { '\n' });
+			var lines = text.text.Split(new char[] { '\n' });
 
 	        // Spacing scales with font size; spacing 10 at fontSize 40 adds 4 units between
 	        // neighbouring letters.
@@ -81,12 +81,12 @@ namespace UnityEngine.UI
 
 		    }
 
-			for (int v = 0; v < charArray.Length; v++)
+			for (int lineIndex = 0; lineIndex < lines.Length; lineIndex++)
 			{
 				// Pulls the line back by the alignment's share of the width it gained. Centred, 5
 				// letters, 4 units: 4*4*0.5 = 8, so the offsets are -8, -4, 0, 4, 8.
-				var lineoffset = (charArray[v].Length - 1) * adjustedSpacing * alignOffset;
-				for (int i = 0; i < charArray[v].Length; i++)
+				var lineoffset = (lines[lineIndex].Length - 1) * adjustedSpacing * alignOffset;
+				for (int i = 0; i < lines[lineIndex].Length; i++)
 				{
 					// every letter of a text has 6 vertices.
 					var idx = lastLetter*6 + 0;
