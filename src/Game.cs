@@ -486,16 +486,16 @@ public class Game : MonoBehaviour {
 		}
 	}
 
-	private IEnumerator CountdownNumbers(int counter, float delay)
+	private IEnumerator CountdownNumbers(int step, float delay)
 	{
 		yield return new WaitForSeconds(delay);
-		campaignObjects[7].GetComponent <Image>().sprite = countdownNumbers[counter-1];
-		if (counter <=countdown) {
-			PlaySound(audio_keys, counter);
+		campaignObjects[7].GetComponent <Image>().sprite = countdownNumbers[step-1];
+		if (step <=countdown) {
+			PlaySound(audio_keys, step);
 		}
 	}
 
-	private IEnumerator RandNote(int level, float delay)
+	private IEnumerator RandNote(int noteRange, float delay)
 	{
 		yield return new WaitForSeconds(delay);
 		int randNote = currNote;
@@ -503,7 +503,7 @@ public class Game : MonoBehaviour {
 		// twice in a row. Level 1 draws from notes 1..3.
 		while (randNote == currNote)
 		{
-			randNote = rand.Next(1, level + 1);
+			randNote = rand.Next(1, noteRange + 1);
 		}
 		currNote = randNote;
 
@@ -571,15 +571,15 @@ public class Game : MonoBehaviour {
 
 	private void StartGame()
 	{
-		int level = 1;
+		int step = 1;
 		// Runs five steps, 0.5 s to 4.5 s, and only the first three play a sound. countdownNumbers
 		// must hold at least five sprites.
-		for (; level <= countdown+2; level++) {
-			StartCoroutine(CountdownNumbers(level, level - 0.5f));
+		for (; step <= countdown+2; step++) {
+			StartCoroutine(CountdownNumbers(step, step - 0.5f));
 		}
-		// The loop leaves level at 6, so the first note comes at 4.7 s, just after the last
+		// The loop leaves step at 6, so the first note comes at 4.7 s, just after the last
 		// countdown image. The note range is levelSelected + 2.
-		StartCoroutine(RandNote(levelSelected + 2, level - 1.3f)); //first note starts
+		StartCoroutine(RandNote(levelSelected + 2, step - 1.3f)); //first note starts
 	}
 
 	private void setBestScore(int score)
