@@ -304,7 +304,7 @@ public class Game : MonoBehaviour {
 
 		SetGameElements();
 
-		// resetGameScore runs before audio_keys is chosen, which is why SetNameStdComponents still
+		// SetGameElements runs before audio_keys is chosen, which is why SetNameStdComponents still
 		// sees it as unset.
 		resetGameScore();
 
